@@ -12,7 +12,7 @@ public static class BinarySaver {
 		if (obj != null)
 		{
 			BinaryFormatter formatter = new BinaryFormatter();
-			FileStream file = new FileStream(path, FileMode.Truncate);
+			FileStream file = new FileStream(path, FileMode.Create);
 			
 			try
 			{
