@@ -1,0 +1,3 @@
+// SceneController keeps one; nothing is called on it.
+public class Log {
+}
