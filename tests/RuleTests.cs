@@ -22,12 +22,12 @@ public class RuleTests : GameTest {
 	public void ReleaseOnTheBackgroundMergesIntoTheLastTileUnderTheFinger() {
 		StartGame();
 		Tap("play");
-		Arrange((0, 4, 30), (1, 4, 30), (3, 4, 90), (4, 4, 90));
+		Arrange((0, 4, 30), (1, 4, 30), (2, 4, 30), (3, 4, 90), (4, 4, 90));
 		Engine.Touch(TouchPhase.Began, Camera.main.WorldToScreenPoint(Host.TileAt(0, 4).transform.position));
-		Engine.Touch(TouchPhase.Moved, Camera.main.WorldToScreenPoint(Host.TileAt(1, 4).transform.position));
-		Engine.Touch(TouchPhase.Ended, Camera.main.WorldToScreenPoint(new Vector3(-1.5f, -2, 0)));
+		Engine.Touch(TouchPhase.Moved, Camera.main.WorldToScreenPoint(Host.TileAt(2, 4).transform.position));
+		Engine.Touch(TouchPhase.Ended, Camera.main.WorldToScreenPoint(new Vector3(0.5f, -2, 0)));
 		Host.Run(3);
-		Assert.Equal("60", Text("score").text);
+		Assert.Equal("120", Text("score").text);
 	}
 
 	[Fact]
