@@ -4,11 +4,9 @@
 using System.Collections;
 
 public class GooglePurchase {
-	public string productId;
 }
 
 public class GoogleSkuInfo {
-	public string productId;
 }
 
 public static class GoogleIABManager {

@@ -4,15 +4,12 @@
 using UnityEngine;
 
 namespace Facebook {
-	public enum HttpMethod { GET, POST }
+	public enum HttpMethod { POST }
 
 	public class FBResult {
-		public FBResult(string text, string error = null) {
-			Text = text;
+		public FBResult(string error) {
 			Error = error;
 		}
-
-		public string Text { get; }
 
 		public string Error { get; }
 	}
@@ -29,7 +26,7 @@ namespace Facebook {
 		public static void Login(string scope, Action<FBResult> callback) {
 			IsLoggedIn = loginError == null;
 			Console.WriteLine("FB.Login " + scope + ": " + (loginError ?? "logged in"));
-			callback(new FBResult(scope, loginError));
+			callback(new FBResult(loginError));
 		}
 
 		public static void Logout() {
@@ -39,12 +36,12 @@ namespace Facebook {
 
 		public static void API(string query, HttpMethod method, Action<FBResult> callback, WWWForm formData) {
 			Console.WriteLine("FB.API " + method + " " + query + ": " + string.Join("; ", formData.fields));
-			callback(new FBResult(query));
+			callback(new FBResult(null));
 		}
 
 		public static void Feed(string toId, string link, string linkName, string linkCaption, string linkDescription, string picture, string mediaSource, string actionName, string actionLink, string reference, Dictionary<string, string[]> properties, Action<FBResult> callback) {
 			Console.WriteLine("FB.Feed " + link + " " + linkName);
-			callback(new FBResult(link));
+			callback(new FBResult(null));
 		}
 	}
 }

@@ -78,7 +78,7 @@ namespace UnityEngine {
 
 	// An orthographic camera looking along +z.
 	public class Camera : Component {
-		public float orthographicSize = 5f;
+		const float orthographicSize = 5f;
 
 		public static Camera main => Engine.objects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c);
 

@@ -40,8 +40,6 @@ namespace UnityEngine {
 			if (distance <= maxDistanceDelta || distance == 0) return target;
 			return current + toTarget * (maxDistanceDelta / distance);
 		}
-
-		public override string ToString() => "(" + x + ", " + y + ", " + z + ")";
 	}
 
 	public struct Vector2 {

@@ -264,7 +264,7 @@ public class JobTests : GameTest {
 		Assert.Contains("Billing: purchase of remove_ads not paid", Printed);
 		Assert.Equal("hidden", AdMobAndroid.bannerState);
 
-		GoogleIABManager.purchaseSucceededEvent(new GooglePurchase { productId = "remove_ads" });
+		GoogleIABManager.purchaseSucceededEvent(new GooglePurchase());
 		Assert.Equal("destroyed", AdMobAndroid.bannerState);
 		Restart();
 		Tap("play");
