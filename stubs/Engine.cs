@@ -80,7 +80,7 @@ namespace UnityEngine {
 				}
 			}
 			foreach (MonoBehaviour b in Behaviours()) {
-				if (b && b.gameObject.activeInHierarchy) b.Call("Update");
+				if (b && b.started && b.gameObject.activeInHierarchy) b.Call("Update");
 			}
 			foreach (Routine r in routines.ToArray()) {
 				if (!r.endOfFrame && r.frame < frame && time >= r.until - 1e-6 && routines.Contains(r)) Step(r);
