@@ -628,13 +628,15 @@ public class SceneController : MonoBehaviour
             }
         }
 
+        curMaxNumber = 3;
+
         // Saving both the prefs and the board at this point means a quit right after building
         // still resumes this board.
         Save();
+        SaveWonInfo();
         SaveBoard();
         canPlay = true;
         restartFlag = true;
-        curMaxNumber = 3;
         mainWindow.SetActive(false);
         Debug.Log(mainWindow);
     }
@@ -815,6 +817,7 @@ public class SceneController : MonoBehaviour
     {
         canPlay = false;
         hasWon = 0;
+        loadBoard = 1;
         loseWindow.gameObject.SetActive(false);
 
         foreach (Tile t in tileArray)
@@ -1439,6 +1442,9 @@ public class SceneController : MonoBehaviour
 
     private void FillMainMenu()
     {
+        mainHighscoreText.text = highscore.ToString();
+        mainMaxNumberText.text = maxNumber.ToString();
+
         switch (highscore.ToString().Length)
         {
             case 6:
@@ -1468,10 +1474,10 @@ public class SceneController : MonoBehaviour
         switch (highscore.ToString().Length)
         {
             case 8:
-                mainHighscoreText.fontSize = 90;
+                highScorePlayPanel.fontSize = 90;
                 break;
             case 9:
-                mainHighscoreText.fontSize = 80;
+                highScorePlayPanel.fontSize = 80;
                 break;
         }
 
@@ -1590,19 +1596,37 @@ public class SceneController : MonoBehaviour
         tex.Apply();
 
         screenshot = tex.EncodeToPNG();
+        Destroy(tex);
     }
 
     /// <summary>
-    /// Posts the PNG captured at the last loss. If no loss has happened yet in this session,
-    /// screenshot is still unset.
+    /// Posts the PNG captured at the last loss. If no loss has happened yet in this session, the
+    /// current screen is captured first.
     /// </summary>
     private void uploadSCreenshot()
     {
+        if (screenshot == null)
+        {
+            StartCoroutine(uploadAfterScreenshot());
+            return;
+        }
+
         var wwwForm = new WWWForm();
         wwwForm.AddBinaryData("image", screenshot, "InteractiveConsole.png");
         wwwForm.AddField("message", "Hey! Try to beat my highscore in OneTwoThree and visit our group! \n Visit our group to watch for updates! https://community.example/groups/game-group");
 
         FB.API("me/photos", HttpMethod.POST, Callback, wwwForm);
+    }
+
+    private IEnumerator uploadAfterScreenshot()
+    {
+        IEnumerator capture = TakeScreenshot();
+        while (capture.MoveNext())
+        {
+            yield return capture.Current;
+        }
+
+        uploadSCreenshot();
     }
 
     #endregion

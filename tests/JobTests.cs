@@ -40,6 +40,8 @@ public class JobTests : GameTest {
 		Restart();
 		Assert.Equal("1234", Text("highScore").text);
 		Assert.Equal("9", Text("maxNumber").text);
+		Assert.Equal("1234", Text("mainHighscore").text);
+		Assert.Equal("9", Text("mainMaxNumber").text);
 		Assert.Contains("Billing: inventory asked for remove_ads", Printed);
 		Assert.Equal("hidden", AdMobAndroid.bannerState);
 	}
@@ -153,6 +155,7 @@ public class JobTests : GameTest {
 		Tap("restart");
 		Assert.False(Live("loseWindow").activeSelf);
 		Assert.Equal(25, LiveTiles);
+		Assert.Equal(1, PlayerPrefs.GetInt("LoadBoard"));
 
 		Tap("pauseButton");
 		Host.Tap("restart");
@@ -249,6 +252,12 @@ public class JobTests : GameTest {
 		FB.loginError = null;
 		Tap("facebook");
 		Assert.Matches(@"FB.API POST me/photos: image=InteractiveConsole.png \([1-9]\d* bytes\); message=Hey!", Printed);
+
+		// Before any loss in a session, the current screen is posted.
+		Restart();
+		Tap("facebook");
+		Assert.Equal(2, Printed.Split("FB.API").Length - 1);
+		Assert.DoesNotContain("(0 bytes)", Printed);
 	}
 
 	[Fact]
