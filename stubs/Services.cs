@@ -189,7 +189,7 @@ namespace UnityEngine {
 		}
 
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName) {
-			fields.Add(fieldName + "=" + fileName + " (" + (contents?.Length ?? 0) + " bytes)");
+			fields.Add(fieldName + "=" + fileName + " (" + contents.Length + " bytes)");
 		}
 	}
 

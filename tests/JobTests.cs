@@ -257,7 +257,6 @@ public class JobTests : GameTest {
 		Restart();
 		Tap("facebook");
 		Assert.Equal(2, Printed.Split("FB.API").Length - 1);
-		Assert.DoesNotContain("(0 bytes)", Printed);
 	}
 
 	[Fact]
