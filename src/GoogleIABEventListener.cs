@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public class GoogleIABEventListener : MonoBehaviour
 {
 	public SceneController controller;
-	private string str;
+	private string lastEvent;
 
 	void OnEnable()
 	{
@@ -41,20 +41,20 @@ public class GoogleIABEventListener : MonoBehaviour
 	
 	void billingSupportedEvent()
 	{
-		str = "billingSupportedEvent";
+		lastEvent = "billingSupportedEvent";
 	}
 	
 	
 	void billingNotSupportedEvent( string error )
 	{
 		
-		str = "billingNotSupportedEvent";
+		lastEvent = "billingNotSupportedEvent";
 	}
 	
 	
 	void queryInventorySucceededEvent( List<GooglePurchase> purchases, List<GoogleSkuInfo> skus )
 	{
-		str = "queryInventorySucceededEvent";
+		lastEvent = "queryInventorySucceededEvent";
 		Prime31.Utils.logObject( purchases );
 		Prime31.Utils.logObject( skus );
 	}
@@ -62,33 +62,33 @@ public class GoogleIABEventListener : MonoBehaviour
 	
 	void queryInventoryFailedEvent( string error )
 	{
-		str = "queryInventoryFailedEvent";
+		lastEvent = "queryInventoryFailedEvent";
 	}
 
 	void purchaseCompleteAwaitingVerificationEvent( string purchaseData, string signature )
 	{
-		str = "purchaseCompleteAwaitingVerificationEvent";
+		lastEvent = "purchaseCompleteAwaitingVerificationEvent";
 	}
 
 	void purchaseSucceededEvent( GooglePurchase purchase )
 	{
-		str = "purchaseSucceededEvent";
+		lastEvent = "purchaseSucceededEvent";
 		controller.SavePurchaseAds();
 		controller.HideBanner();
 		controller.DestroyBanner();
 	}
 	void purchaseFailedEvent( string error )
 	{
-		str = "purchaseFailedEvent";
+		lastEvent = "purchaseFailedEvent";
 	}
 
 	void consumePurchaseSucceededEvent( GooglePurchase purchase )
 	{
-		str = "consumePurchaseSucceededEvent";
+		lastEvent = "consumePurchaseSucceededEvent";
 	}
 
 	void consumePurchaseFailedEvent( string error )
 	{
-		str = "consumePurchaseFailedEvent";
+		lastEvent = "consumePurchaseFailedEvent";
 	}
 }

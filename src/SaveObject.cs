@@ -11,10 +11,10 @@ class BoardTile
 	public void SetTiles(Tile[,] other)
 	{
 
-		int lenght = other.GetLength(0);
-		tileArray = new TempTile[lenght, lenght];
-		for (int i = 0; i < lenght; i++)
-			for (int j = 0; j < lenght; j++) {
+		int length = other.GetLength(0);
+		tileArray = new TempTile[length, length];
+		for (int i = 0; i < length; i++)
+			for (int j = 0; j < length; j++) {
 				tileArray [i, j] = new TempTile ();
 				tileArray [i, j].number = other [i, j].number;
 			}
