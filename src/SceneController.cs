@@ -115,7 +115,7 @@ public class SceneController : MonoBehaviour
 
     private int generationGap = 3;
 
-    private int generationFlour = 2;
+    private int generationFloor = 2;
 
     private int curMaxNumber = 3;
 
@@ -1101,7 +1101,7 @@ public class SceneController : MonoBehaviour
         // tile below 3 is upgraded by 2.
         if (secondTile.number == newGenerationAt)
         {
-            generation += generationFlour;
+            generation += generationFloor;
             newGenerationAt += generationGap;
             foreach (Tile t in tileArray)
             {
@@ -1348,8 +1348,8 @@ public class SceneController : MonoBehaviour
     {
         try
         {
-            SoundInfo soundInfo1 = (SoundInfo)BinarySaver.Load(saveSoundPath);
-            soundOn = !soundInfo1.soundOn;
+            SoundInfo savedSoundInfo = (SoundInfo)BinarySaver.Load(saveSoundPath);
+            soundOn = !savedSoundInfo.soundOn;
             switchSound();
         }
         catch
@@ -1522,7 +1522,7 @@ public class SceneController : MonoBehaviour
         Debug.Log("FB.Init completed: Is user logged in? " + FB.IsLoggedIn);
         if (FB.IsLoggedIn)
         {
-            uploadSCreenshot();
+            uploadScreenshot();
         }
         else
         {
@@ -1550,7 +1550,7 @@ public class SceneController : MonoBehaviour
         }
         else
         {
-            uploadSCreenshot();
+            uploadScreenshot();
         }
     }
 
@@ -1603,7 +1603,7 @@ public class SceneController : MonoBehaviour
     /// Posts the PNG captured at the last loss. If no loss has happened yet in this session, the
     /// current screen is captured first.
     /// </summary>
-    private void uploadSCreenshot()
+    private void uploadScreenshot()
     {
         if (screenshot == null)
         {
@@ -1626,7 +1626,7 @@ public class SceneController : MonoBehaviour
             yield return capture.Current;
         }
 
-        uploadSCreenshot();
+        uploadScreenshot();
     }
 
     #endregion
