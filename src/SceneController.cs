@@ -587,7 +587,7 @@ public class SceneController : MonoBehaviour
             {
                 // Tile position follows from the indices. Column i maps to x = gap*i, and row j
                 // maps to y = -gap*j, so rows go downward.
-                tileArray[i, j] = Instantiate(tile) as Tile;
+                tileArray[i, j] = Instantiate(tile);
                 tileArray[i, j].transform.parent = board.transform;
                 tileArray[i, j].setNumber(boardTiles.tileArray[i, j].number);
                 tileArray[i, j].row = j;
@@ -612,17 +612,15 @@ public class SceneController : MonoBehaviour
         generation = 1;
         newGenerationAt = 8;
 
-        int k = 1;
         for (int j = 0; j < rows; j++)
         {
             for (int i = 0; i < rows; i++)
             {
-                tileArray[i, j] = Instantiate(tile) as Tile;
+                tileArray[i, j] = Instantiate(tile);
                 tileArray[i, j].transform.parent = board.transform;
                 tileArray[i, j].setNumber(UnityEngine.Random.Range(generation, generation + 3));
                 tileArray[i, j].row = j;
                 tileArray[i, j].column = i;
-                k++;
                 tileArray[i, j].transform.localPosition = new Vector3(gap * i, -1f * gap * j, 0f);
                 yield return new WaitForSeconds(0.05f);
             }
@@ -818,7 +816,7 @@ public class SceneController : MonoBehaviour
         canPlay = false;
         hasWon = 0;
         loadBoard = 1;
-        loseWindow.gameObject.SetActive(false);
+        loseWindow.SetActive(false);
 
         foreach (Tile t in tileArray)
         {
@@ -1019,7 +1017,7 @@ public class SceneController : MonoBehaviour
             {
                 int i = t.column;
                 int j = t.row;
-                tileArray[i, j] = Instantiate(tile) as Tile;
+                tileArray[i, j] = Instantiate(tile);
                 tileArray[i, j].transform.parent = board.transform;
                 tileArray[i, j].setNumber(UnityEngine.Random.Range(generation, generation + 3));
                 tileArray[i, j].row = j;
@@ -1051,7 +1049,7 @@ public class SceneController : MonoBehaviour
                             repeat = true;
                             if (j == 0)
                             {
-                                tileArray[i, j] = Instantiate(tile) as Tile;
+                                tileArray[i, j] = Instantiate(tile);
                                 tileArray[i, j].transform.parent = board.transform;
                                 tileArray[i, j].setNumber(UnityEngine.Random.Range(generation, generation + 3));
 
@@ -1199,7 +1197,7 @@ public class SceneController : MonoBehaviour
             loseHighscoreText.fontSize = 90;
         }
 
-        loseWindow.gameObject.SetActive(true);
+        loseWindow.SetActive(true);
 
         Save();
         // The final screen is captured after the lose window is shown, for a later Facebook
@@ -1399,9 +1397,7 @@ public class SceneController : MonoBehaviour
     private void InitInApp()
     {
         GoogleIAB.init(InAppKey);
-        string[] skus;
-        skus = new string[] { purchase };
-        GoogleIAB.queryInventory(skus);
+        GoogleIAB.queryInventory(new string[] { purchase });
     }
 
     private void PurchaseAds()
@@ -1468,8 +1464,8 @@ public class SceneController : MonoBehaviour
     /// </summary>
     private void UpdatePlayMaxScore(string highScore, string maxNumber)
     {
-        highScorePlayPanel.text = highScore.ToString();
-        maxNumberPlayPanel.text = maxNumber.ToString();
+        highScorePlayPanel.text = highScore;
+        maxNumberPlayPanel.text = maxNumber;
 
         switch (highscore.ToString().Length)
         {
@@ -1561,10 +1557,9 @@ public class SceneController : MonoBehaviour
 
     private void CallFBFeed()
     {
-        string picLink = FeedLink;
         FB.Feed(
             toId: string.Empty,
-            link: picLink,
+            link: FeedLink,
             linkName: FeedLinkName,
             linkCaption: FeedLinkCaption,
             linkDescription: FeedLinkDescription,
