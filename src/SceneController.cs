@@ -1105,7 +1105,7 @@ public class SceneController : MonoBehaviour
             {
                 if (t.number < generation)
                 {
-                    t.upgrade(2);
+                    t.upgrade(generationFloor);
                     t.GetComponent<Animator>().SetTrigger("RecomputeTile");
                 }
             }
@@ -1485,7 +1485,7 @@ public class SceneController : MonoBehaviour
     private void TweetIt(string text, string url, string related, string lang = "en")
     {
         Application.OpenURL(
-            "http://twitter.com/intent/tweet?text=" + WWW.EscapeURL(text) +
+            Address + "?text=" + WWW.EscapeURL(text) +
             "&url=" + WWW.EscapeURL(url) +
             "&related=" + WWW.EscapeURL(related) +
             "&lang=" + WWW.EscapeURL(lang));
@@ -1495,7 +1495,7 @@ public class SceneController : MonoBehaviour
     public static void FacebookShare(string link, string pictureLink, string name, string caption, string description, string redirectUri)
     {
         Application.OpenURL(
-            "http://www.facebook.com/dialog/feed?app_id=" + AppId +
+            ShareUrl + "?app_id=" + AppId +
             "&link=" + WWW.EscapeURL(link) +
             "&picture=" + WWW.EscapeURL(pictureLink) +
             "&name=" + WWW.EscapeURL(name) +
